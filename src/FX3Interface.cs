@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Text;
 using Intel.SSR.Common.Data;
-using Intel.SSR.Services.Probe;
-using XdpWrapper;
-using HwApiInterfaceWrapper;
 using Intel.SSR.Wrappers;
 
 namespace Intel.SSR.Services.HostInterface
@@ -139,7 +136,7 @@ namespace Intel.SSR.Services.HostInterface
                 // Every read and write goes through PrepareValueUlong first, so a sign-extended
                 // 32-bit address reaches the HAL as its plain 32-bit value.
                 address = PrepareValueUlong(address); // in case address is 0xffffffffxxxxxxxx, cut out ff's to prevent access violation while r/w on xdp
-                if (!HalWriteTargetMemory(buffer, (int)uintMode, buffer.Length, address, halVerify))
+                if (!HalWriteTargetMemory(buffer, uintMode, buffer.Length, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -156,7 +153,7 @@ namespace Intel.SSR.Services.HostInterface
             {
                 address = PrepareValueUlong(address);
                 byte[] buffer = BitConverter.GetBytes(data);
-                if (!HalWriteTargetMemory(buffer, (int)uintMode, buffer.Length, address, halVerify))
+                if (!HalWriteTargetMemory(buffer, uintMode, buffer.Length, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -173,7 +170,7 @@ namespace Intel.SSR.Services.HostInterface
             {
                 address = PrepareValueUlong(address);
                 byte[] buffer = BitConverter.GetBytes(data);
-                if (!HalWriteTargetMemory(buffer, (int)uintMode, buffer.Length, address, halVerify))
+                if (!HalWriteTargetMemory(buffer, uintMode, buffer.Length, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -191,7 +188,7 @@ namespace Intel.SSR.Services.HostInterface
                 address = PrepareValueUlong(address);
                 // The length comes from SizeInBytes and not from data.Data.Length, so these two
                 // are expected to agree.
-                if (!HalWriteTargetMemory(data.Data, (int)uintMode, data.SizeInBytes, address, halVerify))
+                if (!HalWriteTargetMemory(data.Data, uintMode, data.SizeInBytes, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -207,7 +204,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalWriteTargetMemory(buffer, (int)uintMode, buffer.Length, address, halVerify))
+                if (!HalWriteTargetMemory(buffer, uintMode, buffer.Length, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -229,7 +226,7 @@ namespace Intel.SSR.Services.HostInterface
                 // starting at index 0 with exactly 'size' bytes. BlockCopy throws if startIndex +
                 // size runs past the source.
                 Buffer.BlockCopy(buffer, startIndex, buf, 0, size);
-                if (!HalWriteTargetMemory(buf, (int)uintMode, buf.Length, address, halVerify))
+                if (!HalWriteTargetMemory(buf, uintMode, buf.Length, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -257,7 +254,7 @@ namespace Intel.SSR.Services.HostInterface
                 // 'size' decides how many of the four little-endian bytes are sent. Size 2 with
                 // data 0x12345678 writes 0x78, 0x56. The size is expected to be between 1 and the
                 // length of the converted buffer.
-                if (!HalWriteTargetMemory(buf, (int)uintMode, size, address, halVerify))
+                if (!HalWriteTargetMemory(buf, uintMode, size, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -280,7 +277,7 @@ namespace Intel.SSR.Services.HostInterface
             {
                 address = PrepareValueUlong(address);
                 byte[] buf = BitConverter.GetBytes(data);
-                if (!HalWriteTargetMemory(buf, (int)uintMode, size, address, halVerify))
+                if (!HalWriteTargetMemory(buf, uintMode, size, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -303,7 +300,7 @@ namespace Intel.SSR.Services.HostInterface
                 address = PrepareValueUlong(address);
                 // The Array must really be a byte[], or the cast throws. buffer.Length is the
                 // element count, which equals the byte count for byte[].
-                if (!HalWriteTargetMemory((byte[])buffer, (int)uintMode, buffer.Length, address, halVerify))
+                if (!HalWriteTargetMemory((byte[])buffer, uintMode, buffer.Length, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -369,7 +366,7 @@ namespace Intel.SSR.Services.HostInterface
 
                 address = PrepareValueUlong(address);
                 byte[] buf = BitConverter.GetBytes(convertedValue);
-                if (!HalWriteTargetMemory(buf, (int)uintMode, size, address, halVerify))
+                if (!HalWriteTargetMemory(buf, uintMode, size, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -391,7 +388,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalWriteTargetMemory(bufferData, (int)uintMode, size, address, halVerify))
+                if (!HalWriteTargetMemory(bufferData, uintMode, size, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -433,7 +430,7 @@ namespace Intel.SSR.Services.HostInterface
                     c2++;
                 }
 
-                if (!HalWriteTargetMemory((byte[])newByteArray, (int)uintMode, size, address, halVerify))
+                if (!HalWriteTargetMemory((byte[])newByteArray, uintMode, size, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -472,7 +469,7 @@ namespace Intel.SSR.Services.HostInterface
                     c2++;
                 }
 
-                if (!HalWriteTargetMemory((byte[])newByteArray, (int)uintMode, size, address, halVerify))
+                if (!HalWriteTargetMemory((byte[])newByteArray, uintMode, size, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -494,7 +491,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetMemory(ref dataBuffer, (int)uintMode, 1, address))
+                if (!HalReadTargetMemory(ref dataBuffer, uintMode, 1, address))
                 {
                     throw new Exception(String.Format("Can not read target memory! Host Interface: {0}", interfaceName));
                 }
@@ -519,7 +516,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetMemory(ref dataBuffer, (int)uintMode, 4, address))
+                if (!HalReadTargetMemory(ref dataBuffer, uintMode, 4, address))
                 {
                     throw new Exception(String.Format("Can not read target memory! Host Interface: {0}", interfaceName));
                 }
@@ -544,7 +541,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetMemory(ref dataBuffer, (int)uintMode, 8, address))
+                if (!HalReadTargetMemory(ref dataBuffer, uintMode, 8, address))
                 {
                     throw new Exception(String.Format("Can not read target memory! Host Interface: {0}", interfaceName));
                 }
@@ -567,7 +564,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetMemory(ref buffer, (int)uintMode, size, address))
+                if (!HalReadTargetMemory(ref buffer, uintMode, size, address))
                 {
                     throw new Exception(String.Format("Can not read target memory! Host Interface: {0}", interfaceName));
                 }
@@ -592,7 +589,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetMemory(ref dataBuffer, (int)uintMode, size, address))
+                if (!HalReadTargetMemory(ref dataBuffer, uintMode, size, address))
                 {
                     throw new Exception(String.Format("Can not read target memory! Host Interface: {0}", interfaceName));
                 }
@@ -604,6 +601,241 @@ namespace Intel.SSR.Services.HostInterface
             }            
         }
 
+        #endregion
+
+        #region Accessing Target IO (HT)
+        /// <summary>
+        /// IO reads and writes go through the HAL IO calls, with the same address preparation as
+        /// the memory methods.
+        /// </summary>
+        public byte HTIOreadByte(ulong address)
+        {
+            byte[] dataBuffer = null;
+            try
+            {
+                address = PrepareValueUlong(address);
+                if (!HalReadTargetIO(ref dataBuffer, uintMode, 1, address))
+                {
+                    throw new Exception(String.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
+                }
+                return dataBuffer[0];
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public ushort HTIOreadUshort(ulong address)
+        {
+            byte[] dataBuffer = null;
+            try
+            {
+                address = PrepareValueUlong(address);
+                if (!HalReadTargetIO(ref dataBuffer, uintMode, 2, address))
+                {
+                    throw new Exception(String.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
+                }
+                return BitConverter.ToUInt16(dataBuffer, 0);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public uint HTIOreadUint(ulong address)
+        {
+            byte[] dataBuffer = null;
+            try
+            {
+                address = PrepareValueUlong(address);
+                if (!HalReadTargetIO(ref dataBuffer, uintMode, 4, address))
+                {
+                    throw new Exception(String.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
+                }
+                return BitConverter.ToUInt32(dataBuffer, 0);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public ulong HTIOreadUlong(ulong address)
+        {
+            byte[] dataBuffer = null;
+            try
+            {
+                address = PrepareValueUlong(address);
+                if (!HalReadTargetIO(ref dataBuffer, uintMode, 8, address))
+                {
+                    throw new Exception(String.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
+                }
+                return BitConverter.ToUInt64(dataBuffer, 0);
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public byte[] HTIOreadBuffer(ulong address, int size)
+        {
+            byte[] dataBuffer = null;
+            try
+            {
+                address = PrepareValueUlong(address);
+                if (!HalReadTargetIO(ref dataBuffer, uintMode, size, address))
+                {
+                    throw new Exception(String.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
+                }
+                return dataBuffer;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public void HTIOwriteByte(ulong address, byte data)
+        {
+            try
+            {
+                address = PrepareValueUlong(address);
+                byte[] buffer = new byte[] { data };
+                if (!HalWriteTargetIO(buffer, uintMode, buffer.Length, address, halVerify))
+                {
+                    throw new Exception(String.Format("Can not write to target IO memory! Host Interface: {0}", interfaceName));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public void HTIOwriteUshort(ulong address, ushort data)
+        {
+            try
+            {
+                address = PrepareValueUlong(address);
+                byte[] buffer = BitConverter.GetBytes(data);
+                if (!HalWriteTargetIO(buffer, uintMode, buffer.Length, address, halVerify))
+                {
+                    throw new Exception(String.Format("Can not write to target IO memory! Host Interface: {0}", interfaceName));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public void HTIOwriteUint(ulong address, uint data)
+        {
+            try
+            {
+                address = PrepareValueUlong(address);
+                byte[] buffer = BitConverter.GetBytes(data);
+                if (!HalWriteTargetIO(buffer, uintMode, buffer.Length, address, halVerify))
+                {
+                    throw new Exception(String.Format("Can not write to target IO memory! Host Interface: {0}", interfaceName));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public void HTIOwriteUlong(ulong address, ulong data)
+        {
+            try
+            {
+                address = PrepareValueUlong(address);
+                byte[] buffer = BitConverter.GetBytes(data);
+                if (!HalWriteTargetIO(buffer, uintMode, buffer.Length, address, halVerify))
+                {
+                    throw new Exception(String.Format("Can not write to target IO memory! Host Interface: {0}", interfaceName));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public void HTIOwriteBuffer(ulong address, byte[] buffer)
+        {
+            try
+            {
+                address = PrepareValueUlong(address);
+                if (!HalWriteTargetIO(buffer, uintMode, buffer.Length, address, halVerify))
+                {
+                    throw new Exception(String.Format("Can not write to target IO memory! Host Interface: {0}", interfaceName));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public void HTIOwriteBuffer(ulong address, byte[] buffer, int startIndex, int size)
+        {
+            try
+            {
+                address = PrepareValueUlong(address);
+                byte[] tempBuffer = new byte[size];
+                Buffer.BlockCopy(buffer, startIndex, tempBuffer, 0, size);
+                if (!HalWriteTargetIO(tempBuffer, uintMode, size, address, halVerify))
+                {
+                    throw new Exception(String.Format("Can not write to target IO memory! Host Interface: {0}", interfaceName));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+        #endregion
+
+        #region Port 80
+        /// <summary>
+        /// Reads the POST code byte through the dedicated HAL call rather than a generic IO read.
+        /// </summary>
+        public byte ReadPort80()
+        {
+            byte data = 0;
+            try
+            {
+                if (!HalReadPort80(ref data))
+                {
+                    throw new Exception(String.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
+                }
+                return data;
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
+
+        public void WritePort80(byte data)
+        {
+            try
+            {
+                if (!HalWritePort80(data))
+                {
+                    throw new Exception(String.Format("Can not write to target IO memory! Host Interface: {0}", interfaceName));
+                }
+            }
+            catch (Exception ex)
+            {
+                throw ex;
+            }
+        }
         #endregion
 
         #region Access to Real Mode Target Memory using INT 15h calls (HIF)
@@ -618,6 +850,66 @@ namespace Intel.SSR.Services.HostInterface
         public byte FinalizeLoading(uint resultAddress)
         {
             throw new Exception("FinalizeLoading is not implemented !");
+        }
+
+        public int HIFread(int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public uint HIFreadUint(ulong address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public byte[] HIFreadBuffer(ulong address, int size)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(int data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(Array buffer, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(long data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(byte[] bufferData, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(byte[] bufferData, int from, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(ArrayList bufferData, int from, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(object data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwriteUint(ulong address, uint data)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwriteBuffer(ulong address, byte[] buffer, int startIndex, int size)
+        {
+            throw new Exception("The method or operation is not implemented.");
         }
 
         #endregion
@@ -658,6 +950,16 @@ namespace Intel.SSR.Services.HostInterface
         }
 
         public void WritePciDword(byte bus, byte device, byte function, uint offset, uint data)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public uint ReadPciDword(uint pciexbar, uint bus, uint device, uint function, uint offset)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void WritePciDword(uint pciexbar, uint bus, uint device, uint function, uint offset, uint data)
         {
             throw new Exception("The method or operation is not implemented.");
         }
@@ -832,7 +1134,7 @@ namespace Intel.SSR.Services.HostInterface
             {
                 address = PrepareValueUlong(address);
                 byte[] buffer = BitConverter.GetBytes(data);
-                if (!HalWriteTargetMemory(buffer, (int)uintMode, buffer.Length, address, halVerify))
+                if (!HalWriteTargetMemory(buffer, uintMode, buffer.Length, address, halVerify))
                 {
                     throw new Exception(String.Format("Can not wrtie to target memory! Host Interface: {0}", interfaceName));
                 }
@@ -852,7 +1154,7 @@ namespace Intel.SSR.Services.HostInterface
                 address = PrepareValueUlong(address);
                 // This reads two bytes and decodes them in little-endian order, matching
                 // HTwriteUshort.
-                if (!HalReadTargetMemory(ref dataBuffer, (int)uintMode, 2, address))
+                if (!HalReadTargetMemory(ref dataBuffer, uintMode, 2, address))
                 {
                     throw new Exception(String.Format("Can not read target memory! Host Interface: {0}", interfaceName));
                 }

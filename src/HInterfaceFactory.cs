@@ -77,7 +77,7 @@ namespace Intel.SSR.Services.HostInterface
             {
                 // Wraps the one device, with its bus, device and function, in a single-element
                 // list.
-                return OpenInterface((int)HostInterfaceType.Host_Device,
+                return OpenInterface((int)HostInterfaceType.Host,
                     new List<HostDevicesInformation>() {
                         new HostDevicesInformation(devID, baseAddLow, baseAddHigh, bus, device, function)}
                 );
@@ -102,7 +102,7 @@ namespace Intel.SSR.Services.HostInterface
                 device.baseAddressHigh = baseAddHigh;
                 
                 deviceList.Add(device);
-                IHostInterface hostIF = OpenInterface((int)HostInterfaceType.Host_Device, deviceList);
+                IHostInterface hostIF = OpenInterface((int)HostInterfaceType.Host, deviceList);
                 return hostIF;
             }
             catch (Exception ex) { throw ex; }
@@ -318,13 +318,13 @@ namespace Intel.SSR.Services.HostInterface
 
                     // Defined (Ndrv) Host Interface type. ('FIXED' by client).
                     //2
-                    case (int)HostInterfaceType.NDRV:                  
+                    case (int)HostInterfaceType.NC2282:                  
                         hostInst = new NetchipInterface();
                         break;
 
                     // Defined (Kfir) Host Interface type. ('FIXED' by client).
                     //1
-                    case (int)HostInterfaceType.CMV:
+                    case (int)HostInterfaceType.Kfir:
                         hostInst = new KfirCMVInterface();
                         break;
                         
@@ -335,13 +335,13 @@ namespace Intel.SSR.Services.HostInterface
                         break;
 
                     //5
-                    case (int)HostInterfaceType.Host_Device:
+                    case (int)HostInterfaceType.Host:
                         hostInst = new HostDeviceInterface();
                         break;
 
                     // Defined (VICTHxx) Host Interface type. ('FIXED' by client). Not implemented
                     //3
-                    case (int)HostInterfaceType.VICT:
+                    case (int)HostInterfaceType.CLI:
                         throw new NotImplementedException("This interface is not implemented");
 
                     // Defined (FX3) Host Interface type. ('FIXED' by client).
@@ -403,12 +403,12 @@ namespace Intel.SSR.Services.HostInterface
                 switch (interfaceNumber)
                 {
                     // Probe based on Net Chip hardware. ('NOT FIXED' by client).
-                    case (int)HostInterfaceType.NDRV:
+                    case (int)HostInterfaceType.NC2282:
                         _hostInst = new NetchipInterface();                    
                         break;
 
                     // Probe based on Kfir hardware. ('NOT FIXED' by client).
-                    case (int)HostInterfaceType.CMV:
+                    case (int)HostInterfaceType.Kfir:
                         _hostInst = new KfirCMVInterface();              
                         break;
 

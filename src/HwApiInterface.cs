@@ -52,6 +52,49 @@ namespace Intel.SSR.Services.HostInterface
             hwApiInterface.WriteMemory(address, 0, (byte[]) buffer);
         }
 
+        public void HTwrite(ulong data, int size, ulong address)
+        {
+            HTwrite(BitConverter.GetBytes(data), size, address);
+        }
+
+        /// <summary>
+        /// The value is widened to ulong as the sibling interfaces do it: signed values keep the
+        /// unsigned pattern of their own width, so short -1 writes 0xFFFF.
+        /// </summary>
+        public void HTwrite(object data, int size, ulong address)
+        {
+            ulong value;
+            if (data is byte)
+            {
+                value = (byte) data;
+            }
+            else if (data is int)
+            {
+                value = (uint) (int) data;
+            }
+            else if (data is uint)
+            {
+                value = (uint) data;
+            }
+            else if (data is long)
+            {
+                value = (ulong) (long) data;
+            }
+            else if (data is ushort)
+            {
+                value = (ushort) data;
+            }
+            else if (data is short)
+            {
+                value = (ushort) (short) data;
+            }
+            else
+            {
+                value = (ulong) data;
+            }
+            HTwrite(value, size, address);
+        }
+
         public void HTwrite(byte[] bufferData, int size, ulong address)
         {
             // Copies only the first size bytes so the write length is size, not the length of
@@ -353,6 +396,100 @@ namespace Intel.SSR.Services.HostInterface
         {
             hwApiInterface.PCIWrite(bus, device, function, offset, BitConverter.GetBytes(data));
         }
+
+        /// <summary>
+        /// Memory-mapped form: pciexbar + bus*1 MiB + device*32 KiB + function*4 KiB + offset,
+        /// computed in uint as the sibling interfaces do.
+        /// </summary>
+        public uint ReadPciDword(uint pciexbar, uint bus, uint device, uint function, uint offset)
+        {
+            return HTreadUint(pciexbar + bus * 32 * 32768 + device * 32768 + function * 4096 + offset);
+        }
+
+        public void WritePciDword(uint pciexbar, uint bus, uint device, uint function, uint offset, uint data)
+        {
+            HTwriteUint(pciexbar + bus * 32 * 32768 + device * 32768 + function * 4096 + offset, data);
+        }
+
+        #region Unsupported on this link
+        /// <summary>
+        /// The HwApi wrapper has no interface memory, mailbox or host device registry, so these members always throw.
+        /// </summary>
+        public ulong GetHostBaseAddress(string devName, int baseAddressNum)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public uint GetMailBoxAddress()
+        {
+            throw new Exception("GetMailBoxAddress is not implemented !");
+        }
+
+        public byte FinalizeLoading(uint resultAddress)
+        {
+            throw new Exception("FinalizeLoading is not implemented !");
+        }
+
+        public int HIFread(int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public uint HIFreadUint(ulong address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public byte[] HIFreadBuffer(ulong address, int size)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(int data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(Array buffer, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(long data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(byte[] bufferData, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(byte[] bufferData, int from, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(ArrayList bufferData, int from, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(object data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwriteUint(ulong address, uint data)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwriteBuffer(ulong address, byte[] buffer, int startIndex, int size)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+        #endregion
         #endregion
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Intel.SSR.Services.ProbeCPU.Exceptions;
 using Intel.SSR.Common.Data;
 using System.Collections;
 

@@ -1144,5 +1144,85 @@ namespace Intel.SSR.Services.HostInterface
             HTwriteUint(pciexbar + (bus << 5) * 32 * 1024 + (device) * 32 * 1024 + (function * 4 * 1024) + offset, data);
         }
         #endregion
+
+        #region Unsupported on this link
+        /// <summary>
+        /// The IPC probe has no interface memory, mailbox or host device registry, so these members always throw.
+        /// </summary>
+        public ulong GetHostBaseAddress(string devName, int baseAddressNum)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public uint GetMailBoxAddress()
+        {
+            throw new Exception("GetMailBoxAddress is not implemented !");
+        }
+
+        public byte FinalizeLoading(uint resultAddress)
+        {
+            throw new Exception("FinalizeLoading is not implemented !");
+        }
+
+        public int HIFread(int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public uint HIFreadUint(ulong address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public byte[] HIFreadBuffer(ulong address, int size)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(int data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(Array buffer, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(long data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(byte[] bufferData, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(byte[] bufferData, int from, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(System.Collections.ArrayList bufferData, int from, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwrite(object data, int size, int address)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwriteUint(ulong address, uint data)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+
+        public void HIFwriteBuffer(ulong address, byte[] buffer, int startIndex, int size)
+        {
+            throw new Exception("The method or operation is not implemented.");
+        }
+        #endregion
     }
 }

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Text;
 using Intel.SSR.Services.HostInterface;
 using System.Runtime.InteropServices;
-using Intel.SSR.PIPE.Dispatcher;
 using System.IO;
-using Intel.SSR.Services.HostInterfaceWrapper;
 using Intel.SSR.Common.Data;
 using System.Reflection;
 

@@ -4,11 +4,9 @@ using System.Text;
 using Intel.SSR.Services.ProbeCPU;
 
 using System.Reflection;
-using Intel.SSR.Services.ProbeCPU.Exceptions;
 using System.IO;
 using System.Collections;
 using Intel.SSR.Common.Data;
-using Intel.SSR.Services.HostInterface.HostInterfaces;
 
 
 #pragma warning disable 0162
