@@ -9,7 +9,7 @@ namespace Intel.SSR.Services.HostInterface
         private static string[] hostIFname = new[]
                                                  {
                                                      "Automatic", "Kfir", "Dishon", "CLI", "XDP", "Host", "IPC",
-                                                     "HwApiInterface"
+                                                     "HwApiInterface", string.Empty, "FX3", "USBOTG"
                                                  };
 
         #region Properyis
