@@ -42,9 +42,7 @@ namespace Intel.SSR.Services.HostInterface
 
         public void HTwrite(uint data, int size, ulong address)
         {
-            // Always writes every byte of data's bytes; size is not used, so this stores four
-            // bytes whatever size is passed.
-            hwApiInterface.WriteMemory(address, 0, BitConverter.GetBytes(data));
+            HTwrite(BitConverter.GetBytes(data), size, address);
         }
 
         public void HTwrite(Array buffer, ulong address)
@@ -211,9 +209,10 @@ namespace Intel.SSR.Services.HostInterface
 
         public void HTsetSubValueUint(ulong address, uint subVal, int fromBit)
         {
-            // Writes the whole shifted value as four bytes, so bits outside the field are written
-            // as zero and not kept. A subVal of 3 with fromBit 8 writes 0x00000300.
-            hwApiInterface.WriteMemory(address, 0, BitConverter.GetBytes((subVal << fromBit)));
+            // Only ORs the shifted value into the register as read; bits outside the field are
+            // kept. A subVal of 3 with fromBit 8 over 0x000000FF writes 0x000003FF.
+            byte[] buf = hwApiInterface.ReadMemory(address, 0, 4);
+            hwApiInterface.WriteMemory(address, 0, BitConverter.GetBytes(BitConverter.ToUInt32(buf, 0) | (subVal << fromBit)));
         }
 
         public bool HTisDataEqualUint(ulong address1, ulong address2)

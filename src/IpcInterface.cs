@@ -305,9 +305,8 @@ namespace Intel.SSR.Services.HostInterface
                 }
                 else
                 {
-                    // For an odd size, accessCount stays 1, so only a single byte is written even
-                    // when size is 3 or 5.
                     accessSize = Intel.Ipc.Interop.IPC_MemoryAccessWidths.IPC_MEMORYACCESSWIDTH_8BIT;
+                    accessCount = size;
                 }
 
                 // Flush waits for the queued write to finish before its receipt is destroyed;
@@ -690,8 +689,8 @@ namespace Intel.SSR.Services.HostInterface
                 scopedAddress.offset = address;
                 scopedAddress.structureSize = (uint)System.Runtime.InteropServices.Marshal.SizeOf(typeof(Intel.Ipc.Interop.IPC_Address));
 
-                // Same width selection as the write path; an odd numBytes reads one byte only,
-                // while returnValue is replaced by whatever raw bytes the receipt holds.
+                // Same width selection as the write path; returnValue is replaced by whatever raw
+                // bytes the receipt holds.
                 if ((numBytes % 8) == 0)
                 {
                     accessSize = Intel.Ipc.Interop.IPC_MemoryAccessWidths.IPC_MEMORYACCESSWIDTH_64BIT;
@@ -710,6 +709,7 @@ namespace Intel.SSR.Services.HostInterface
                 else
                 {
                     accessSize = Intel.Ipc.Interop.IPC_MemoryAccessWidths.IPC_MEMORYACCESSWIDTH_8BIT;
+                    accessCount = numBytes;
                 }
 
                 Byte[] returnValue = new byte[numBytes];
