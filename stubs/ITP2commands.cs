@@ -10,7 +10,6 @@ namespace Intel.SSR.Wrappers.XDPWrapper
     public class ITP2commands
     {
         private static readonly SimulatedTarget target = new SimulatedTarget();
-        private static readonly List<string> halted = new List<string>();
         private List<string> lThreads = new List<string>();
 
         /// <summary>
@@ -32,10 +31,6 @@ namespace Intel.SSR.Wrappers.XDPWrapper
             if (!lThreads.Contains(thread))
             {
                 throw new ArgumentException("Unknown logical thread: " + thread);
-            }
-            if (!halted.Contains(thread))
-            {
-                halted.Add(thread);
             }
         }
 
