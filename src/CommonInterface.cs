@@ -526,7 +526,7 @@ namespace Intel.SSR.Services.HostInterface
 
                // address is passed by reference, so the native call can read from and write to the
                // caller's 64-bit value. paramSize gives its size.
-               if (InterfaceControl(comm, dev, ref address, paramSize))
+               if (InterfaceControl(comm, dev, ref address, paramSize) == false)
                {
                    return false;
                }

@@ -123,13 +123,15 @@ namespace Intel.SSR.Services.HostInterface
         public static void ShortToArray(Array array, short data)
         {
             int i = 0;
+            // Taken as unsigned, so a negative value writes its two's complement bytes.
+            ushort value = (ushort)data;
 
             do
             {
-                array.SetValue((byte)(data % 256), i);
-                data /= 256;
+                array.SetValue((byte)(value % 256), i);
+                value /= 256;
                 i++;
-            } while (data != 0);
+            } while (value != 0);
         }
         #endregion ShortToArray
 
@@ -209,11 +211,13 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 int i = 0;
+                // Taken as unsigned, so a negative value fills all four bytes, -1 giving 0xFF each.
+                uint value = (uint)data;
 
-                while (data != 0)
+                while (value != 0)
                 {
-                    res.SetValue((byte)(data % 256), i++);
-                    data /= 256;
+                    res.SetValue((byte)(value % 256), i++);
+                    value /= 256;
                 }
             }
             catch (System.Exception SysException)

@@ -539,7 +539,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 // Open file for writing
-                System.IO.FileStream _FileStream =
+                using System.IO.FileStream _FileStream =
                    new System.IO.FileStream(fileName, System.IO.FileMode.Create,
                                             System.IO.FileAccess.Write);
                 // Writes a block of bytes to this stream using data from

@@ -63,26 +63,27 @@ namespace Intel.SSR.Services.HostInterface
             // Must stay in step with the number of entries assigned below; an unassigned slot
             // would be null and break the lookups that read list[i] members.
             int length = 12;            
-            // Built once and cached in a static field. There is no lock, so two threads calling
-            // this for the first time could each build the table, and the same array instance is
-            // handed to every caller.
+            // Built once and cached in a static field. The table is filled before it is stored,
+            // so a caller never sees it half built; two threads calling this for the first time
+            // could each build one, and the last stored is then handed to every later caller.
             if (list == null)
             {
-                list = new HostInterfaceInfo[length];                
+                HostInterfaceInfo[] newList = new HostInterfaceInfo[length];                
                 // Array order is not the Number order, so lookups match on a field and never on
                 // the index. Number 5 is Host, which HostDeviceInterface.Init depends on.
-                list[0] = new HostInterfaceInfo(HostInterfaceType.None, -1, "None", false, false);
-                list[1] = new HostInterfaceInfo(HostInterfaceType.Automatic, 0, "Automatic", false, true);
-                list[2] = new HostInterfaceInfo(HostInterfaceType.Kfir, 1, "Kfir", true, true);
-                list[3] = new HostInterfaceInfo(HostInterfaceType.NC2282, 2, "Dishon", true, true);
-                list[4] = new HostInterfaceInfo(HostInterfaceType.IPC, 6, "IPC", false, true);
-                list[5] = new HostInterfaceInfo(HostInterfaceType.XDP, 4, "XDP", true, true);
-                list[6] = new HostInterfaceInfo(HostInterfaceType.CLI, 3, "CLI", false, false);
-                list[7] = new HostInterfaceInfo(HostInterfaceType.FX3, 9, "FX3", false, false);
-                list[8] = new HostInterfaceInfo(HostInterfaceType.USBOTG, 10, "USBOTG", false, false);
-                list[9] = new HostInterfaceInfo(HostInterfaceType.HwApiInterface, 7, "HwApiInterface", false, true);
-                list[10] = new HostInterfaceInfo(HostInterfaceType.Host, 5, "Host", false, false);
-                list[11] = new HostInterfaceInfo(HostInterfaceType.VplusInterface, 52, "VplusInterface", false, false);
+                newList[0] = new HostInterfaceInfo(HostInterfaceType.None, -1, "None", false, false);
+                newList[1] = new HostInterfaceInfo(HostInterfaceType.Automatic, 0, "Automatic", false, true);
+                newList[2] = new HostInterfaceInfo(HostInterfaceType.Kfir, 1, "Kfir", true, true);
+                newList[3] = new HostInterfaceInfo(HostInterfaceType.NC2282, 2, "Dishon", true, true);
+                newList[4] = new HostInterfaceInfo(HostInterfaceType.IPC, 6, "IPC", false, true);
+                newList[5] = new HostInterfaceInfo(HostInterfaceType.XDP, 4, "XDP", true, true);
+                newList[6] = new HostInterfaceInfo(HostInterfaceType.CLI, 3, "CLI", false, false);
+                newList[7] = new HostInterfaceInfo(HostInterfaceType.FX3, 9, "FX3", false, false);
+                newList[8] = new HostInterfaceInfo(HostInterfaceType.USBOTG, 10, "USBOTG", false, false);
+                newList[9] = new HostInterfaceInfo(HostInterfaceType.HwApiInterface, 7, "HwApiInterface", false, true);
+                newList[10] = new HostInterfaceInfo(HostInterfaceType.Host, 5, "Host", false, false);
+                newList[11] = new HostInterfaceInfo(HostInterfaceType.VplusInterface, 52, "VplusInterface", false, false);
+                list = newList;
             }
             return list;
         }

@@ -833,6 +833,7 @@ namespace Intel.SSR.Services.HostInterface
                     {
                         operationId = Intel.Ipc.IpcConnection.MemoryService.ReadIO(this.deviceId, (int)(UInt32)address, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_8BIT);
                         value = Intel.Ipc.IpcConnection.OperationReceiptService.GetValueAsUInt8(operationId);
+                        Intel.Ipc.IpcConnection.OperationReceiptService.Destroy(operationId);
 
                         buffer[i] = (byte)(value & 0xFF);
                     }

@@ -82,6 +82,9 @@ namespace HostInterface.Tests
             Exception unknown = Assert.Throws<Exception>(() => first.GetHostBaseAddress("9999", 0));
             Assert.StartsWith("Can not find defined BaseAddress", unknown.Message);
             Assert.Throws<Exception>(() => first.GetHostBaseAddress("1111", 2));
+            ulong value = 0;
+            Assert.True(((CommonInterface)first).HalInterfaceControl("GetBaseAddress", "HostDevice0_1111", ref value, 8));
+            Assert.False(((CommonInterface)first).HalInterfaceControl("NoSuchCommand", "HostDevice0_1111", ref value, 8));
             HInterfaceFactory.CloseInterface(first);
 
             IHostInterface second = HInterfaceFactory.OpenInterface(HostInterfaceType.Host, "2222", 0, 3, 0, 0, 0);
