@@ -391,10 +391,10 @@ namespace Intel.SSR.Services.HostInterface
                 
                 // The slice is copied into its own array because WriteTargetMemory takes a whole
                 // array and a length, with no start index.
-                var facesTempBuf = new byte[size];
-                Buffer.BlockCopy(buffer, startIndex, facesTempBuf, 0, size);
+                var tempBuffer = new byte[size];
+                Buffer.BlockCopy(buffer, startIndex, tempBuffer, 0, size);
                 
-                itp.WriteTargetMemory(address, facesTempBuf, facesTempBuf.Length);
+                itp.WriteTargetMemory(address, tempBuffer, tempBuffer.Length);
             }
             catch (Exception)
             {
@@ -1011,10 +1011,10 @@ namespace Intel.SSR.Services.HostInterface
                 ulong preparedAdd = PrepareValueUlong(address);
                 // The slice is copied out because WriteTargetIO takes no start index. BlockCopy
                 // throws when startIndex + size exceeds the buffer.
-                byte[] facesTempBuf = new byte[size];
-                Buffer.BlockCopy(buffer, startIndex, facesTempBuf, 0, size);
+                byte[] tempBuffer = new byte[size];
+                Buffer.BlockCopy(buffer, startIndex, tempBuffer, 0, size);
 
-                itp.WriteTargetIO((uint)preparedAdd, facesTempBuf, size);
+                itp.WriteTargetIO((uint)preparedAdd, tempBuffer, size);
             }
             catch (Exception)
             {
@@ -1150,7 +1150,7 @@ namespace Intel.SSR.Services.HostInterface
         }
 
         /// <summary>
-        /// Read an specific naseAddress from configuration space.
+        /// Read an specific base address from configuration space.
         /// </summary>
         public ulong GetHostBaseAddress(string devName, int baseAddressNum)
         {

@@ -414,20 +414,20 @@ namespace Intel.SSR.Services.HostInterface
                 // 'size' bytes. If the list holds fewer items than from + size, the tail keeps its
                 // zero fill. Each element must be a boxed byte, or the cast throws.
                 Array newByteArray = Array.CreateInstance(Type.GetType("System.Byte"), size);
-                int c = from;
-                int c2 = 0;
+                int i = from;
+                int j = 0;
 
-                while (c < size + from)
+                while (i < size + from)
                 {
                     // This stops once the source index passes the last element, so a short source
                     // never reads out of range.
-                    if ((from + c2) > (bufferData.Count - 1))
+                    if ((from + j) > (bufferData.Count - 1))
                     {
                         break;
                     }
-                    newByteArray.SetValue(((byte)(bufferData[from + c2])), c2);
-                    c++;
-                    c2++;
+                    newByteArray.SetValue(((byte)(bufferData[from + j])), j);
+                    i++;
+                    j++;
                 }
 
                 if (!HalWriteTargetMemory((byte[])newByteArray, uintMode, size, address, halVerify))
@@ -455,18 +455,18 @@ namespace Intel.SSR.Services.HostInterface
                 // Same rule as the ArrayList overload: the destination is always 'size' bytes
                 // long, and any part that cannot be copied stays zero.
                 Array newByteArray = Array.CreateInstance(Type.GetType("System.Byte"), size);
-                int c = from;
-                int c2 = 0;
+                int i = from;
+                int j = 0;
 
-                while (c < size + from)
+                while (i < size + from)
                 {
-                    if ((from + c2) > (bufferData.Length - 1))
+                    if ((from + j) > (bufferData.Length - 1))
                     {
                         break;
                     }
-                    newByteArray.SetValue(((byte)(bufferData[from + c2])), c2);
-                    c++;
-                    c2++;
+                    newByteArray.SetValue(((byte)(bufferData[from + j])), j);
+                    i++;
+                    j++;
                 }
 
                 if (!HalWriteTargetMemory((byte[])newByteArray, uintMode, size, address, halVerify))
@@ -1126,7 +1126,7 @@ namespace Intel.SSR.Services.HostInterface
             return null;
         }
 
-        #endregion// Memory read materites
+        #endregion// Memory read write methods
 
         public void HTwriteUshort(ulong address, ushort data)
         {

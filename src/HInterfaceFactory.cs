@@ -31,7 +31,7 @@ namespace Intel.SSR.Services.HostInterface
         /// Static, so the probe obtained by the last GetProbeInterface call is shared by all
         /// callers.
         /// </summary>
-        private static ProbeCPU.IProbeCPUInterface probeCPUInteface = null;
+        private static ProbeCPU.IProbeCPUInterface probeCPUInterface = null;
         private static ITP_SOFTWARE_TYPE itpSoftwareType = ITP_SOFTWARE_TYPE.ITP2;
         
         /// <summary>
@@ -184,7 +184,7 @@ namespace Intel.SSR.Services.HostInterface
             // previous call. That value, possibly null, is returned.
             if (workingInterface == Intel.SSR.Services.HostInterface.HostInterfaceType.IPC)
             {
-                probeCPUInteface = ProbeCPUInterfaceControl.GetIpcProbe();
+                probeCPUInterface = ProbeCPUInterfaceControl.GetIpcProbe();
             }
             else if (workingInterface == Intel.SSR.Services.HostInterface.HostInterfaceType.XDP)
             {
@@ -192,15 +192,15 @@ namespace Intel.SSR.Services.HostInterface
                 {
                     // If the ITP probe cannot be obtained for XDP, the IPC probe is used instead,
                     // so callers may get an IPC probe after asking for XDP.
-                    probeCPUInteface = ProbeCPUInterfaceControl.GetItpProbe();
+                    probeCPUInterface = ProbeCPUInterfaceControl.GetItpProbe();
                 }
                 catch
                 {
-                    probeCPUInteface = ProbeCPUInterfaceControl.GetIpcProbe();
+                    probeCPUInterface = ProbeCPUInterfaceControl.GetIpcProbe();
                 }
             }
 
-            return probeCPUInteface;
+            return probeCPUInterface;
         }
         
         /// <summary>

@@ -12,7 +12,7 @@ namespace Intel.SSR.Services.HostInterface
                                                      "HwApiInterface", string.Empty, "FX3", "USBOTG"
                                                  };
 
-        #region Properyis
+        #region Properties
 
         /// <summary>
         /// Returns the shared array itself, so changes a caller makes to it are seen by every later

@@ -981,9 +981,9 @@ namespace Intel.SSR.Services.HostInterface
         {
             try
             {
-                byte[] bufffy = new byte[size];
-                Buffer.BlockCopy(buffer, startIndex, bufffy, 0, size);
-                this.HTIOwriteBuffer(address, bufffy);
+                byte[] tempBuffer = new byte[size];
+                Buffer.BlockCopy(buffer, startIndex, tempBuffer, 0, size);
+                this.HTIOwriteBuffer(address, tempBuffer);
             }
             catch (Exception ex)
             {

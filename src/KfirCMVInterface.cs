@@ -578,7 +578,7 @@ namespace Intel.SSR.Services.HostInterface
 
             #endregion
 
-            #region Target memory mreadory
+            #region Target memory read
 
         public byte HTreadByte(UInt64 address)
         {
