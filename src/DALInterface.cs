@@ -135,7 +135,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 // Byte and word reads are widened to uint, so the upper bits are zero.
-                return (uint)itp.ReadPciByte(bus, device, function, offset);
+                return itp.ReadPciByte(bus, device, function, offset);
             }
             catch (Exception ex)
             {
@@ -156,7 +156,7 @@ namespace Intel.SSR.Services.HostInterface
         {
             try
             {
-                return (uint)itp.ReadPciWord(bus, device, function, offset);
+                return itp.ReadPciWord(bus, device, function, offset);
             }
             catch (Exception ex)
             {
@@ -494,17 +494,17 @@ namespace Intel.SSR.Services.HostInterface
                 if (data is byte)
                 {
                     objData = (byte)data;
-                    objData = objData & (byte)0xFF;
+                    objData = objData & 0xFF;
                 }
                 else if (data is int)
                 {
                     objData = (uint)(int)data;
-                    objData = objData & (uint)0xFFFFFFFF;
+                    objData = objData & 0xFFFFFFFF;
                 }
                 else if (data is uint)
                 {
                     objData = (uint)data;
-                    objData = objData & (uint)0xFFFFFFFF;
+                    objData = objData & 0xFFFFFFFF;
                 }
                 else if (data is long)
                 {
@@ -513,12 +513,12 @@ namespace Intel.SSR.Services.HostInterface
                 else if (data is ushort)
                 {
                     objData = (ushort)data;
-                    objData = objData & (ushort)0xFFFF;
+                    objData = objData & 0xFFFF;
                 }
                 else if (data is short)
                 {
                     objData = (uint)((short)data);
-                    objData = objData & (ushort)0xFFFF;
+                    objData = objData & 0xFFFF;
                 }
                 else
                 {
@@ -653,7 +653,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 // Port 0x80 is accessed directly, without address preparation.
-                bufferData = itp.ReadTargetIO((uint) 0x80, 1);
+                bufferData = itp.ReadTargetIO(0x80, 1);
                 return bufferData[0];
             }
             catch (Exception)
@@ -672,7 +672,7 @@ namespace Intel.SSR.Services.HostInterface
 
             try
             {
-                itp.WriteTargetIO((uint) 0x80, bufferData, 1);
+                itp.WriteTargetIO(0x80, bufferData, 1);
             }
             catch (Exception)
             {
@@ -1113,8 +1113,8 @@ namespace Intel.SSR.Services.HostInterface
                 // The config-space address is pciexbar + bus*1 MiB + device*32 KiB + function*4
                 // KiB + offset; for bus 1, device 2, function 3, offset 0x10 that adds 0x100000 +
                 // 0x10000 + 0x3000 + 0x10 = 0x113010 to pciexbar. The sum is computed in uint, so
-                // it wraps at 4 GiB before being cast and widened.
-                return (uint)HTreadUint((uint)(pciexbar + bus * 32 * 32768 + device * 32768 + function * 4096 + offset));
+                // it wraps at 4 GiB before being widened.
+                return HTreadUint(pciexbar + bus * 32 * 32768 + device * 32768 + function * 4096 + offset);
             }
             catch (Exception ex)
             {
@@ -1131,7 +1131,7 @@ namespace Intel.SSR.Services.HostInterface
             {
                 // Uses the same layout as the read overload: each bus spans 32 devices of 32768
                 // bytes, and each function spans 4096 bytes, all in 32-bit arithmetic.
-                HTwriteUint((uint)(pciexbar + bus * 32 * 32768 + device * 32768 + function * 4096 + offset), data);
+                HTwriteUint(pciexbar + bus * 32 * 32768 + device * 32768 + function * 4096 + offset, data);
             }
             catch (Exception ex)
             {
@@ -1243,7 +1243,7 @@ namespace Intel.SSR.Services.HostInterface
                 for (int i = 0; i < fromBitLsb; i++)
                     mask = mask << 1;
                 
-                data = (uint)(data & mask);
+                data = data & mask;
                 
                 // Brings the field down to bit 0, so for data 0xAB and bits 4..7 the result is
                 // 0xA.
@@ -1276,7 +1276,7 @@ namespace Intel.SSR.Services.HostInterface
                 // The new value is only ORed in, so bits already set in the field stay set; for
                 // example, writing 0x1 into a field that holds 0x2 at fromBit 4 leaves 0x3 there,
                 // not 0x1. Bits of subVal shifted past bit 31 are dropped.
-                HTwriteUint(address, (uint)(data | (subVal << fromBit)));
+                HTwriteUint(address, data | (subVal << fromBit));
             }
             catch (Exception ex)
             {

@@ -121,10 +121,10 @@ namespace Intel.SSR.Services.HostInterface
             // An address counts as "low part only" when all 32 high bits are set, for example
             // 0xFFFFFFFF80001000 becomes 0x80001000. Any other high part, such as
             // 0x00000001FFFFFFFF, passes through unchanged.
-            if ((value & (ulong)0xffffffff00000000) == (ulong)0xffffffff00000000)
+            if ((value & 0xffffffff00000000) == 0xffffffff00000000)
             {
                 //in case only low part of address defined - high part masked as ffffffff need to be cleared
-                value &= (ulong)0x00000000ffffffff;
+                value &= 0x00000000ffffffff;
             }
             return value;
         }
@@ -464,7 +464,7 @@ namespace Intel.SSR.Services.HostInterface
                     {
                         break;
                     }
-                    newByteArray.SetValue(((byte)(bufferData[from + j])), j);
+                    newByteArray.SetValue(bufferData[from + j], j);
                     i++;
                     j++;
                 }

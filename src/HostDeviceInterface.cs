@@ -580,7 +580,7 @@ namespace Intel.SSR.Services.HostInterface
                     {
                         break;
                     }
-                    tempArray.SetValue((byte)bufferData[from + j], j);
+                    tempArray.SetValue(bufferData[from + j], j);
                     i++;
                     j++;
                 }

@@ -185,7 +185,7 @@ namespace Intel.SSR.Services.HostInterface
         {
             try
             {
-                this.HTwrite((byte[])buffer, (Int32)buffer.Length, address);
+                this.HTwrite((byte[])buffer, buffer.Length, address);
             }
             catch (Exception ex)
             {
@@ -509,14 +509,14 @@ namespace Intel.SSR.Services.HostInterface
                 // toBitMsb 7 gives mask 0xF, shifted to 0xF0, so a register value 0xABCD yields
                 // 0xC.
                 for (int i = fromBitLsb; i < toBitMsb; i++)
-                    TempMask = (UInt32)((TempMask << 1) | 1);
+                    TempMask = (TempMask << 1) | 1;
 
                 mask = TempMask;
 
                 // The unshifted mask is kept in mask; the shifted copy isolates the field in place
                 // before it is moved down to bit 0.
                 for (int i = 0; i < fromBitLsb; i++)
-                    TempMask = (UInt32)(TempMask << 1);
+                    TempMask = TempMask << 1;
 
                 value &= TempMask;
 
@@ -538,7 +538,7 @@ namespace Intel.SSR.Services.HostInterface
                 UInt32 value = this.HTreadUint(address);
                 // Only ORs subVal into place; bits already set in the field stay set, so this
                 // cannot lower a field's value.
-                this.HTwriteUint(address, value | (UInt32)(subVal << fromBit));
+                this.HTwriteUint(address, value | (subVal << fromBit));
             }
             catch (Exception ex)
             {
@@ -622,7 +622,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 readVal = this.HTreadBuffer(address, 1);
-                return (Byte)readVal[0];
+                return readVal[0];
             }
             catch (Exception ex)
             {
@@ -652,7 +652,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 readVal = this.HTreadBuffer(address, 2);
-                return (UInt16)(BitConverter.ToUInt16(readVal, 0));
+                return BitConverter.ToUInt16(readVal, 0);
             }
             catch (Exception ex)
             {
@@ -667,7 +667,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 readVal = this.HTreadBuffer(address, 8);
-                return (UInt64)(BitConverter.ToUInt64(readVal, 0));
+                return BitConverter.ToUInt64(readVal, 0);
             }
             catch (Exception ex)
             {
@@ -747,7 +747,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 buffer = this.HTIOreadBuffer(address, 1);
-                return (Byte)buffer[0];
+                return buffer[0];
             }
             catch (Exception ex)
             {
@@ -762,7 +762,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 buffer = this.HTIOreadBuffer(address, 2);
-                return (UInt16)(BitConverter.ToUInt16(buffer, 0));
+                return BitConverter.ToUInt16(buffer, 0);
             }
             catch (Exception ex)
             {
@@ -792,7 +792,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 buffer = this.HTIOreadBuffer(address, 8);
-                return (UInt64)(BitConverter.ToUInt64(buffer, 0));
+                return BitConverter.ToUInt64(buffer, 0);
             }
             catch (Exception ex)
             {
@@ -815,7 +815,7 @@ namespace Intel.SSR.Services.HostInterface
                 if (size == 1)
                 {
                     operationId = Intel.Ipc.IpcConnection.MemoryService.ReadIO(this.deviceId, (int)(UInt32)address, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_8BIT);
-                    value = (uint)Intel.Ipc.IpcConnection.OperationReceiptService.GetValueAsUInt8(operationId);
+                    value = Intel.Ipc.IpcConnection.OperationReceiptService.GetValueAsUInt8(operationId);
                 }
                 else if (size == 2)
                 {
@@ -869,7 +869,7 @@ namespace Intel.SSR.Services.HostInterface
         {
             try
             {
-                this.HTIOwriteByte(0x80, (byte)data);
+                this.HTIOwriteByte(0x80, data);
             }
             catch (Exception ex)
             {
@@ -939,21 +939,21 @@ namespace Intel.SSR.Services.HostInterface
 
                 if (bufLen == 1)
                 {
-                    operationId = Intel.Ipc.IpcConnection.MemoryService.WriteIO(this.deviceId, scopedAddress, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_8BIT, (UInt32)buffer[0]);
+                    operationId = Intel.Ipc.IpcConnection.MemoryService.WriteIO(this.deviceId, scopedAddress, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_8BIT, buffer[0]);
                     Intel.Ipc.IpcConnection.OperationReceiptService.Flush(operationId);
                     Intel.Ipc.IpcConnection.OperationReceiptService.Destroy(operationId);
                 }
                 else if (bufLen == 2)
                 {
                     UInt16 val = BitConverter.ToUInt16(buffer, 0);
-                    operationId = Intel.Ipc.IpcConnection.MemoryService.WriteIO(this.deviceId, scopedAddress, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_16BIT, (UInt32)val);
+                    operationId = Intel.Ipc.IpcConnection.MemoryService.WriteIO(this.deviceId, scopedAddress, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_16BIT, val);
                     Intel.Ipc.IpcConnection.OperationReceiptService.Flush(operationId);
                     Intel.Ipc.IpcConnection.OperationReceiptService.Destroy(operationId);
                 }
                 else if (bufLen == 4)
                 {
-                    UInt32 val = (UInt32)BitConverter.ToUInt32(buffer, 0);
-                    operationId = Intel.Ipc.IpcConnection.MemoryService.WriteIO(this.deviceId, scopedAddress, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_32BIT, (UInt32)val);
+                    UInt32 val = BitConverter.ToUInt32(buffer, 0);
+                    operationId = Intel.Ipc.IpcConnection.MemoryService.WriteIO(this.deviceId, scopedAddress, Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_32BIT, val);
                     Intel.Ipc.IpcConnection.OperationReceiptService.Flush(operationId);
                     Intel.Ipc.IpcConnection.OperationReceiptService.Destroy(operationId);
                 }
@@ -1053,7 +1053,7 @@ namespace Intel.SSR.Services.HostInterface
                     this.HTIOwriteUshort(CONFIG_DATA + ulAlign, (UInt16)(data & 0xFFFF));
                     break;
                 case Intel.Ipc.Interop.IPC_PortDataSizes.IPC_PORTDATASIZE_32BIT:
-                    this.HTIOwriteUint(CONFIG_DATA + ulAlign, (UInt32)data);
+                    this.HTIOwriteUint(CONFIG_DATA + ulAlign, data);
                     break;
             }
         }

@@ -589,7 +589,7 @@ namespace Intel.SSR.Services.HostInterface
                 address = PrepareValueUlong(address);
                 // The HAL fills data through the ref argument; it starts as null, so on success
                 // the result comes entirely from the call.
-                if (HalReadTargetMemory(ref data, uintMode, (int)sizeof(byte), address) == false)
+                if (HalReadTargetMemory(ref data, uintMode, sizeof(byte), address) == false)
                 {
                     throw new Exception(string.Format("Can not read target memory! Host Interface: {0}", this.interfaceName));
                 }
@@ -609,7 +609,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (HalReadTargetMemory(ref data, uintMode, (int)sizeof(UInt32), address) == false)
+                if (HalReadTargetMemory(ref data, uintMode, sizeof(UInt32), address) == false)
                 {
                     throw new Exception(string.Format("Can not read target memory! Host Interface: {0}", this.interfaceName));
                 }
@@ -630,7 +630,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (HalReadTargetMemory(ref data, uintMode, (int)sizeof(UInt64), address) == false)
+                if (HalReadTargetMemory(ref data, uintMode, sizeof(UInt64), address) == false)
                 {
                     throw new Exception(string.Format("Can not read target memory! Host Interface: {0}", this.interfaceName));
                 }
@@ -1052,7 +1052,7 @@ namespace Intel.SSR.Services.HostInterface
             {
                 UInt64 addr = PrepareValueUlong((UInt32)address);
 
-                if (HalWriteInterfaceMemory((Byte[])bufferData, size, addr) == false)
+                if (HalWriteInterfaceMemory(bufferData, size, addr) == false)
                 {
                     throw new Exception(string.Format("Can not wrtie to intergace memory! Host Interface: {0}", this.interfaceName));
 
@@ -1075,7 +1075,7 @@ namespace Intel.SSR.Services.HostInterface
                 // out-of-range from + size throws IndexOutOfRangeException.
                 while (temp < size + from)
                 {
-                    data.SetValue((byte)bufferData[from + j], j);
+                    data.SetValue(bufferData[from + j], j);
                     temp++; j++;
                 }
 
@@ -1123,7 +1123,7 @@ namespace Intel.SSR.Services.HostInterface
                 // No bounds check: startIndex + size must lie within buffer, or indexing throws.
                 while (temp < size + startIndex)
                 {
-                    data.SetValue((byte)buffer[startIndex + j], j);
+                    data.SetValue(buffer[startIndex + j], j);
                     temp++; j++;
                 }
 
@@ -1387,7 +1387,7 @@ namespace Intel.SSR.Services.HostInterface
                     temp = temp << 1;
                 }
 
-                data = data & (uint)temp;
+                data = data & temp;
 
                 for (Int32 j = 0; j < fromBitLsb; j++)
                 {
@@ -1498,7 +1498,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (HalReadTargetMemory(ref data, uintMode, (int)sizeof(UInt16), address) == false)
+                if (HalReadTargetMemory(ref data, uintMode, sizeof(UInt16), address) == false)
                 {
                     throw new Exception(string.Format("Can not read target memory! Host Interface: {0}", this.interfaceName));
                 }

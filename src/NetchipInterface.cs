@@ -96,8 +96,8 @@ namespace Intel.SSR.Services.HostInterface
         private UInt64 PrepareValueUlong(UInt64 value)
         {
             //sign extend
-            if ((value & (UInt64)0xffffffff00000000) == (UInt64)0xffffffff00000000)
-            { value = value & (UInt64)0x00000000ffffffff; }
+            if ((value & 0xffffffff00000000) == 0xffffffff00000000)
+            { value = value & 0x00000000ffffffff; }
 
             return value;
         }
@@ -292,7 +292,7 @@ namespace Intel.SSR.Services.HostInterface
                 if (data is byte)
                 {
                     dataToWrite = (byte)data;
-                    dataToWrite &= (byte)0xFF;
+                    dataToWrite &= 0xFF;
                 }
                 else if (data is Int32)
                 {
@@ -403,7 +403,7 @@ namespace Intel.SSR.Services.HostInterface
                 {
                     if ((from + j) > (bufferData.Length - 1))
                         break;
-                    data.SetValue((byte)bufferData[from + j], j);
+                    data.SetValue(bufferData[from + j], j);
                     i++;
                     j++;
                 }
@@ -997,7 +997,7 @@ namespace Intel.SSR.Services.HostInterface
                 int j = 0;
                 while (i < size + startIndex)
                 {
-                    data.SetValue((byte)buffer[startIndex + j], j);
+                    data.SetValue(buffer[startIndex + j], j);
                     i++;
                     j++;
                 }
@@ -1059,7 +1059,7 @@ namespace Intel.SSR.Services.HostInterface
                 if (data is byte)
                 {
                     dataToWrite = ((byte)data);
-                    dataToWrite &= (byte)0xFF;
+                    dataToWrite &= 0xFF;
                 }
                 else if (data is Int32)
                 {
@@ -1253,12 +1253,12 @@ namespace Intel.SSR.Services.HostInterface
 
             try
             {
-                data = (uint)HTreadUint(address);
+                data = HTreadUint(address);
 
                 // Builds a run of (toBitMsb - fromBitLsb + 1) ones. Example: 4..11 needs 8 ones,
                 // which gives 0xFF.
                 for (int i = fromBitLsb; i < toBitMsb; i++)
-                    mask = (uint)((mask << 1) | (uint)1);
+                    mask = (mask << 1) | 1;
                 
                 // Keeps the unshifted mask so the final result can be trimmed to the field width
                 // after the shift right.
@@ -1269,7 +1269,7 @@ namespace Intel.SSR.Services.HostInterface
 
                 data = data & mask;
 
-                for (int k = 0; k < (int)fromBitLsb; k++)
+                for (int k = 0; k < fromBitLsb; k++)
                     data = data >> 1;
 
                 return data & temp;
@@ -1290,8 +1290,8 @@ namespace Intel.SSR.Services.HostInterface
         {
             try
             {
-                uint data = (uint)HTreadUint(address);
-                HTwriteUint(address, (uint)(data | (uint)(subVal << (int)fromBit)));
+                uint data = HTreadUint(address);
+                HTwriteUint(address, data | (subVal << fromBit));
             }
             catch (Exception e)
             {
@@ -1309,8 +1309,8 @@ namespace Intel.SSR.Services.HostInterface
         {
             try
             {
-                uint d1 = (uint)HTreadUint(address1);
-                uint d2 = (uint)HTreadUint(address2);
+                uint d1 = HTreadUint(address1);
+                uint d2 = HTreadUint(address2);
                 return d1 == d2;
             }
             catch (Exception e)

@@ -646,7 +646,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetIO(ref data, uintMode, (int)1, address))
+                if (!HalReadTargetIO(ref data, uintMode, 1, address))
                 {
                     throw new Exception(string.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
                 }
@@ -669,7 +669,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetIO(ref data,uintMode, (int)2, address))
+                if (!HalReadTargetIO(ref data,uintMode, 2, address))
                 {
                     throw new Exception(string.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
                 }
@@ -688,7 +688,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if(!HalReadTargetIO(ref data,uintMode, (int)4, address))
+                if(!HalReadTargetIO(ref data,uintMode, 4, address))
                 {
                     throw new Exception(string.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
                 }
@@ -707,7 +707,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 address = PrepareValueUlong(address);
-                if (!HalReadTargetIO(ref data, uintMode, (int)8, address))
+                if (!HalReadTargetIO(ref data, uintMode, 8, address))
                 {
                     throw new Exception(string.Format("Can not read target IO memory! Host Interface: {0}", interfaceName));
                 }
@@ -1085,7 +1085,7 @@ namespace Intel.SSR.Services.HostInterface
                 uint val = HTreadUint(address);
                 uint mask = 1;
                 for (int i = fromBitLsb; i < toBitMsb; i++)
-                    mask = (uint)((mask << 1) | 1);
+                    mask = (mask << 1) | 1;
 
                 // Keeps the unshifted mask so the value can be trimmed to the field width after it
                 // is shifted down.
@@ -1138,7 +1138,7 @@ namespace Intel.SSR.Services.HostInterface
             try
             {
                 uint register = HTreadUint(address);
-                HTwriteUint(address, register | (uint)subVal << fromBit);
+                HTwriteUint(address, register | subVal << fromBit);
             }
             catch (Exception ex)
             {
