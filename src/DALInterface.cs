@@ -59,7 +59,7 @@ namespace Intel.SSR.Services.HostInterface
                 itp.Initialize();
                 itp.Halt(itp.LThreads[0]); // stop the target
                 interfaceType = HostInterfaceType.XDP;
-                interfaceNumber = 4; //ITP2
+                interfaceNumber = (int)HostInterfaceType.XDP; //ITP2
                 interfaceName = "ITP2";
             }
             catch (Exception)

@@ -53,13 +53,13 @@ namespace Intel.SSR.Services.HostInterface
                 // On success, the name, type and number are set only after the HAL open succeeds.
                 // On failure they keep their earlier values, and any exception, including the one
                 // just above, is replaced by a single generic message.
-                if (!HalOpenInterface(9, String.Empty))
+                if (!HalOpenInterface((int)HostInterfaceType.FX3, String.Empty))
                 {
                     throw new Exception("");
                 }
                 interfaceName = "FX3";
                 interfaceType = HostInterfaceType.FX3;
-                interfaceNumber = 9;
+                interfaceNumber = (int)HostInterfaceType.FX3;
             }
             catch (Exception )
             {

@@ -107,7 +107,7 @@ namespace Intel.SSR.Services.HostInterface
 
                 // Interface number 5 matches the Host entry in the HostInterfaceInfo table, and
                 // the ini file is taken from the folder that holds this assembly.
-                if (!HalOpenInterface(5, Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "HostControl.ini")))
+                if (!HalOpenInterface((int)HostInterfaceType.Host, Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "HostControl.ini")))
                 {
                     throw new Exception();
                 }
@@ -115,7 +115,7 @@ namespace Intel.SSR.Services.HostInterface
                 // State is set only after a successful open, so a failed Init leaves the object
                 // reporting None, -1 and an empty name.
                 interfaceType = HostInterfaceType.Host;
-                interfaceNumber = 5;
+                interfaceNumber = (int)HostInterfaceType.Host;
                 // Looks up the display name by number, so HostIFname needs an entry at index 5.
                 interfaceName = HostInterfaceName.HostIFname[interfaceNumber];
             }

@@ -88,9 +88,8 @@ namespace Intel.SSR.Services.HostInterface
                     throw new Exception();
                 interfaceName = "USB-OTG";
                 interfaceType = HostInterfaceType.USBOTG;
-                // 10 matches HostInterfaceType.USBOTG. Dispose tests for this exact value to
-                // decide whether the link is open.
-                interfaceNumber = 10;
+                // Dispose tests for this exact value to decide whether the link is open.
+                interfaceNumber = (int)HostInterfaceType.USBOTG;
 
             }
             catch (Exception)
@@ -1238,14 +1237,14 @@ namespace Intel.SSR.Services.HostInterface
         #region IDisposable Members
 
         /// <summary>
-        /// Closes the link only while interfaceNumber is 10. After a successful UnInit, or before
+        /// Closes the link only while interfaceNumber is USBOTG. After a successful UnInit, or before
         /// Init, this does nothing, so calling it more than once is harmless. If UnInit throws, the
         /// exception propagates out of Dispose.
         /// </summary>
         public void Dispose()
         {
 
-            if (interfaceNumber == (int)10)
+            if (interfaceNumber == (int)HostInterfaceType.USBOTG)
             {
                 try
                 {
