@@ -69,11 +69,9 @@ namespace Intel.SSR.Services.HostInterface
       {
          // The native open call reports success as 0 and any other value as failure.
          StringBuilder constStringBuilder = new StringBuilder(pathToIni);
+         if (OpenInterface(interfaceNumber, constStringBuilder) != 0)
          {
-            if (OpenInterface(interfaceNumber, constStringBuilder) != 0)
-          {
             return false;
-          }
          }
 
          return true;
